@@ -23,7 +23,7 @@ namespace RegCalc
     System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.AutoDual),
     System.Runtime.InteropServices.ProgId("CRegCalc")
   ]
-  public class CRegCalc : CalcCommon.CCalcCommon
+  public class CRegCalc : CalcCommon.CCalcCommon, IRegCalc
   {
 	  #region Enumerations
 	  public enum CalcType { CvCg = 1, Flow = 2 };
@@ -647,7 +647,7 @@ namespace RegCalc
 		  bValSpeQSizing = true;
 		  try
 		  {
-			  if (base.OpenDBConnection() != "")
+			  if ((vsData.sErrorMessage = base.OpenDBConnection()) != "")
 				  return -1;
 
 			  InitDebug(true);
@@ -713,7 +713,7 @@ namespace RegCalc
 		  bValSpeQSizing = true;
 		  try
 		  {
-			  if (base.OpenDBConnection() != "")
+			  if ((vsData.sErrorMessage = base.OpenDBConnection()) != "")
 				  return -1;
 
 			  InitDebug(true);
@@ -2273,7 +2273,7 @@ namespace RegCalc
 
 		  double p1 = input.inletPress.ConvertTo(UOM.PSIA, input.atmPress).value;
 		  double p2 = input.outletPress.ConvertTo(UOM.PSIA, input.atmPress).value;
-		  double w = input.flowRate.ConvertTo(UOM.PPH, input.specGrav, true).value;
+		  double w = input.flowRate.ConvertTo(UOM.MSCFH, input.specGrav, true).value * 1000;   // scfh
 		  double t1 = input.inletTemp.ConvertTo(UOM.DegR).value;
 		  input.atmPress.ConvertTo(UOM.PSIA);
 		  double specGrav = input.specGrav;
@@ -2324,8 +2324,8 @@ namespace RegCalc
 
 		  TValue flowRateVal;
 		  flowRateVal = new TValue();
-		  flowRateVal.value = w;
-		  flowRateVal.uomId = (int)UOM.PPH;
+		  flowRateVal.value = w / 1000;
+		  flowRateVal.uomId = (int)UOM.MSCFH;
 		  output.flowRate = flowRateVal.ConvertTo(input.flowRate.uomId, input.specGrav, true);
 		  output.cg = cg;
 		  output.dpp1Ratio = dpp1;
@@ -2383,7 +2383,7 @@ namespace RegCalc
 
 		  double p1 = input.inletPress.ConvertTo(UOM.PSIA, input.atmPress).value;		// absolute	p1
 		  double p2 = input.outletPress.ConvertTo(UOM.PSIA, input.atmPress).value;    // absolute p2 
-		  double w = input.flowRate.ConvertTo(UOM.PPH, input.specGrav, true).value;
+		  double w = input.flowRate.ConvertTo(UOM.MSCFH, input.specGrav, true).value * 1000;   // scfh
 		  double tk = input.inletTemp.ConvertTo(UOM.DegR).value;
 		  input.atmPress.ConvertTo(UOM.PSIA);
 		  double specGrav = input.specGrav;
@@ -2436,8 +2436,8 @@ namespace RegCalc
 
 		  TValue flowRateVal;
 		  flowRateVal = new TValue();
-		  flowRateVal.value = w;
-		  flowRateVal.uomId = (int)UOM.PPH;
+		  flowRateVal.value = w / 1000;
+		  flowRateVal.uomId = (int)UOM.MSCFH;
 		  output.flowRate = flowRateVal.ConvertTo(input.flowRate.uomId, input.specGrav, true);
 		  output.cv = cv;
 		  output.dpp1Ratio = dpp1;
@@ -3588,10 +3588,10 @@ namespace RegCalc
 
 		  ValSpeQAutoSelWork vsWork = new ValSpeQAutoSelWork();
 		  InitMessaging(ref vsWork.msgList);
-		  vsWork.productFamily = (IxvavanProductFamily)CVRIDToVSID(vsData.iProductFamilyID, IDType.ProdFamily);
-		  vsWork.fluidState = (FluidState)CVRIDToVSID(vsData.iFluidType, IDType.FluidState);
-		  vsWork.pressUOM = (UOM)CVRIDToVSID(vsData.iPressureUOM, IDType.UOM);
-		  vsWork.tempUOM = (UOM)CVRIDToVSID(vsData.iTempUOM, IDType.UOM);
+		  vsWork.productFamily = (IxvavanProductFamily)VSIDToCVRID(vsData.iProductFamilyID, IDType.ProdFamily);
+		  vsWork.fluidState = (FluidState)VSIDToCVRID(vsData.iFluidType, IDType.FluidState);
+		  vsWork.pressUOM = (UOM)VSIDToCVRID(vsData.iPressureUOM, IDType.UOM);
+		  vsWork.tempUOM = (UOM)VSIDToCVRID(vsData.iTempUOM, IDType.UOM);
 		  vsWork.capacityUOM = vsData.iCapacityUOM;
 		  vsWork.prefEndConnId = vsData.iPrefEndConnection;
 		  vsWork.hasMonitor = vsData.iHasMonitor == 1 ? true : false;
@@ -3599,7 +3599,7 @@ namespace RegCalc
 		  UOM gPressUnits = GetGenericPressureUOM(vsWork.pressUOM);
 
 		  // Atm pressure
-		  UOM atmPressureUOM = (UOM)CVRIDToVSID(vsData.iAtmPressureUOM, IDType.UOM);
+		  UOM atmPressureUOM = (UOM)VSIDToCVRID(vsData.iAtmPressureUOM, IDType.UOM);
 
 		  vsWork.atmPress.Assign(vsData.dAtmPressure, atmPressureUOM);
 		  vsWork.minDP.Assign(vsData.dMinDeltaP, gPressUnits);
