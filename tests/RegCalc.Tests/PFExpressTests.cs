@@ -79,6 +79,12 @@ namespace RegCalc.Tests
 			CRegCalc.SizingCase c2 = (CRegCalc.SizingCase)sd.caseData[1];
 			Assert.Equal(CRegCalc.FlowType.Subcritical, c2.flowType);
 			Assert.True(c2.calcCg > c1.calcCg && c2.maxFlow.value < c1.maxFlow.value);
+
+			// No observer distance: no noise level, with the throttle plate style set.
+			sd = GasSizing(CRegCalc.StationType.Single);
+			sd.noiseDistance = new TValue();
+			Assert.Equal(0, DoSizing(ref sd, out messages));
+			Assert.False(((CRegCalc.SizingCase)sd.caseData[0]).noiseLevel.Assigned());
 		}
 
 		[Fact]
@@ -122,6 +128,25 @@ namespace RegCalc.Tests
 			Assert.Equal(0, DoSizing(ref sd, out messages));
 			Assert.Equal("11559H2A814N", sd.selUpstreamValve.stockNo);
 			Assert.Equal(new[] { CRegCalc.WARN_POSSIBLE_VALVE_ICING, CRegCalc.WARN_DP_EXCEEDS_MAX_TUBE_DP, CRegCalc.WARN_TUBE_MAT_NOT_REC_FOR_VALVE_CLASS }, Ids(messages.GetWarnings()));
+
+			// Critical gas flow through a part-open tube (0.748): the Cv sized for the flow passes that flow again.
+			sd = Sizing(CRegCalc.IxvavanProductFamily.Flexflo, 1, UOM.MSCFH, CRegCalc.StationType.Single, new double[] { 100, 0, 50 });
+			sd.tubeMatId = (int)CRegCalc.TubeMat.Nitrile_814;
+			Assert.Equal(0, DoSizing(ref sd, out messages));
+			c1 = (CRegCalc.SizingCase)sd.caseData[0];
+			Assert.Equal(CRegCalc.FlowType.Critical, c1.flowType);
+			Assert.Equal(0.748, c1.tubeExpFactor, 6);
+			Assert.Equal(50, c1.maxFlow.value * c1.pctOpen / 100, 6);
+
+			// A relief station with no tube material, and a tube material the tube table lacks.
+			sd = Sizing(CRegCalc.IxvavanProductFamily.Flexflo, 1, UOM.MSCFH, CRegCalc.StationType.SingleWithRelief, new double[] { 300, 60, 200 });
+			Assert.Equal(0, DoSizing(ref sd, out messages));
+			Assert.Equal(26, sd.selReliefValveId);
+			Assert.False(messages.HasWarnings());
+			sd = Sizing(CRegCalc.IxvavanProductFamily.Flexflo, 1, UOM.MSCFH, CRegCalc.StationType.SingleWithRelief, new double[] { 300, 60, 200 });
+			sd.tubeMatId = (int)CRegCalc.TubeMat.HNBR_744;
+			Assert.Equal(0, DoSizing(ref sd, out messages));
+			Assert.Contains(CRegCalc.WARN_TUBE_MAT_NOT_REC_FOR_VALVE_CLASS, Ids(messages.GetWarnings()));
 		}
 
 		[Fact]

@@ -1252,7 +1252,7 @@ namespace RegCalc
 			  }
 		  }
 
-		  if (work.productFamily == IxvavanProductFamily.Flexflo &&
+		  if (work.productFamily == IxvavanProductFamily.Flexflo && work.tubeMatId > 0 &&
 			  !CheckTubeClass(work.tubeMatId, work.selReliefValve.ratingClassId))
 		  {
 			  work.msgList.AddMessage(WARN_TUBE_MAT_NOT_REC_FOR_RELIEF_CLASS);
@@ -1587,14 +1587,14 @@ namespace RegCalc
 				  {
 					  if (work.selUpstreamValve.valveSeries != ValveSeries.FlowMax)
 					  {
-						  return (work.throtStyle != default(ThrottlePlateStyle));
+						  return bRet && (work.throtStyle != default(ThrottlePlateStyle));
 					  }
 				  }
 				  if (work.workerPosition == WorkerPosition.Downstream)
 				  {
 					  if (work.selDownstreamValve.valveSeries != ValveSeries.FlowMax)
 					  {
-						  bRet = (work.dsThrotStyle != default(ThrottlePlateStyle));
+						  bRet = bRet && (work.dsThrotStyle != default(ThrottlePlateStyle));
 					  }
 				  }
 			  }
@@ -2419,7 +2419,7 @@ namespace RegCalc
 			  }
 			  else if (flowType == FlowType.Critical)
 			  {
-				  cv = (w / (907 * p1)) * a * Math.Sqrt(specGrav * z * tk / (xt * fk));
+				  cv = (w / (907 * p1 * a)) * Math.Sqrt(specGrav * z * tk / (xt * fk));
 			  }
 		  }
 		  else if (input.calcType == CalcType.Flow)
@@ -3150,8 +3150,8 @@ namespace RegCalc
 
 		  if (work.productFamily == IxvavanProductFamily.Flexflo)
 		  {
-			  DataRow r = work.dtTubeData.Select("TUBE_MATERIAL_ID = " + work.tubeMatId)[0];
-			  double maxDP = (r["MAX_DP_PSI"].ToString() == "" ? 0 : Convert.ToDouble(r["MAX_DP_PSI"].ToString()));
+			  DataRow[] rs = work.dtTubeData.Select("TUBE_MATERIAL_ID = " + work.tubeMatId);
+			  double maxDP = (rs.Length == 0 || rs[0]["MAX_DP_PSI"].ToString() == "" ? 0 : Convert.ToDouble(rs[0]["MAX_DP_PSI"].ToString()));
 			  if (!eq(maxDP, 0) && gt(valveDp.value, maxDP))
 			  {
 				  work.msgList.AddMessage(WARN_RELIEF_DP_EXCEEDS_MAX_TUBE_DP, false, s);
@@ -3173,8 +3173,8 @@ namespace RegCalc
 
 	  private bool CheckTubeClass(int tubeMatId, int ratingClassId)
 	  {
-		  DataRow r = work.dtTubeData.Select("TUBE_MATERIAL_ID = " + tubeMatId)[0];
-		  int maxRatingClass = (r["MAX_RATING_ID"].ToString() == "" ? 0 : Convert.ToInt32(r["MAX_RATING_ID"].ToString()));
+		  DataRow[] rs = work.dtTubeData.Select("TUBE_MATERIAL_ID = " + tubeMatId);
+		  int maxRatingClass = (rs.Length == 0 || rs[0]["MAX_RATING_ID"].ToString() == "" ? 0 : Convert.ToInt32(rs[0]["MAX_RATING_ID"].ToString()));
 		  return (CompareANSIRatingClasses((ANSIRatingClass)ratingClassId, (ANSIRatingClass)maxRatingClass) < 1);
 	  }
 
