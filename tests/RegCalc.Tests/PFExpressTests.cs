@@ -192,6 +192,10 @@ namespace RegCalc.Tests
 			Assert.Equal(-1, DoSizing(ref sd, out messages));
 			Assert.Equal(new[] { CRegCalc.ERR_NO_SUITABLE_VALVES }, Ids(messages.GetErrors()));
 			Assert.Empty(sd.suitableValves);
+			// A relief station whose regulator finds no valve gets the same error alone.
+			sd = Sizing(CRegCalc.IxvavanProductFamily.Ixvavan, 1, UOM.MSCFH, CRegCalc.StationType.SingleWithRelief, new double[] { 300, 60, 20000 });
+			Assert.Equal(-1, DoSizing(ref sd, out messages));
+			Assert.Equal(new[] { CRegCalc.ERR_NO_SUITABLE_VALVES }, Ids(messages.GetErrors()));
 		}
 	}
 }

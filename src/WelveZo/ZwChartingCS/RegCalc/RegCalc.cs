@@ -2119,7 +2119,7 @@ namespace RegCalc
 				  sizeData.selDownstreamValve = work.selDownstreamValve;
 				  sizeData.selDownstreamValveId = work.selDownstreamValveId;
 			  }
-			  if (work.hasRelief)
+			  if (work.hasRelief && work.suitableReliefValves != null)
 			  {
 				  sizeData.suitableReliefValves = new ArrayList(work.suitableReliefValves);
 				  sizeData.selReliefValve = work.selReliefValve;
