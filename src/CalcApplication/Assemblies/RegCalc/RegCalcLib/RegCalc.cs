@@ -1280,14 +1280,14 @@ namespace RegCalc
 				  SizingInput sizeInput = BuildSizingInputStruct(sizeCase, CalcType.CvCg, ValveType.Regulator);
 				  SizingOutput sizeOutput = SizeOneCase(sizeInput, ValveType.Regulator);
 
-				  GetFieldData((object)sizeInput);
-				  GetFieldData((object)sizeOutput);
+				  GetFieldData(sizeInput);
+				  GetFieldData(sizeOutput);
 
 				  if (work.msgList.HasErrors())
 					  return;
 
 				  SavePrelimSizingOutputs(ref sizeCase, sizeOutput);
-				  GetFieldData((object)sizeCase);
+				  GetFieldData(sizeCase);
 				  work.allCaseData[i] = sizeCase;
 			  }
 		  }
@@ -1481,11 +1481,9 @@ namespace RegCalc
 					  int inletSizeIndex = work.isMonitorStation ? work.selDownstreamValve.inletSizeId : work.selUpstreamValve.inletSizeId;
 					  if (bValSpeQSizing)
 						  inletSizeIndex = VSIDToCVRID(inletSizeIndex, IDType.PipeSize);
-					  TValue tVal1 = new TValue();
-					  tVal1.value = GetSizeIdData(inletSizeIndex).size_in;
-					  tVal1.uomId = (int)UOM.INCHINC;
-
-					  TValue valueInlet = tVal1;
+					  TValue valueInlet = new TValue();
+					  valueInlet.value = GetSizeIdData(inletSizeIndex).size_in;
+					  valueInlet.uomId = (int)UOM.INCHINC;
 					  if (work.fluidData.fluidState != FluidState.Liquid)
 					  {
 						  sizeCase.velocity = (!eq(valueInlet.value, 0)) ? CalcGasVelocity(sizeCase.flowRate, sizeCase.outletPress, sizeCase.atmPress, valueInlet, sizeCase.density, work.fluidData.specGrav) : new TValue() { value = 0, uomId = (int)UOM.FTPERSEC };
@@ -2275,7 +2273,6 @@ namespace RegCalc
 		  double p2 = input.outletPress.ConvertTo(UOM.PSIA, input.atmPress).value;
 		  double w = input.flowRate.ConvertTo(UOM.MSCFH, input.specGrav, true).value * 1000;   // scfh
 		  double t1 = input.inletTemp.ConvertTo(UOM.DegR).value;
-		  input.atmPress.ConvertTo(UOM.PSIA);
 		  double specGrav = input.specGrav;
 		  double c1 = input.c1;
 		  double cg = input.cg;
@@ -2343,7 +2340,6 @@ namespace RegCalc
           double p1 = input.inletPress.ConvertTo(UOM.PSIA, input.atmPress).value;
           double p2 = input.outletPress.ConvertTo(UOM.PSIA, input.atmPress).value;
           double w = input.flowRate.ConvertTo(UOM.GPM, input.specGrav, true).value;
-          input.atmPress.ConvertTo(UOM.PSIA);
           double pv = input.vaporPress.ConvertTo(UOM.PSIA, input.atmPress).value;
           double specGrav = input.specGrav;
           double fp = input.swageFactor;
@@ -2385,7 +2381,6 @@ namespace RegCalc
 		  double p2 = input.outletPress.ConvertTo(UOM.PSIA, input.atmPress).value;    // absolute p2 
 		  double w = input.flowRate.ConvertTo(UOM.MSCFH, input.specGrav, true).value * 1000;   // scfh
 		  double tk = input.inletTemp.ConvertTo(UOM.DegR).value;
-		  input.atmPress.ConvertTo(UOM.PSIA);
 		  double specGrav = input.specGrav;
 		  double fk = input.fk;
 		  double xt = input.xt;
@@ -3201,7 +3196,7 @@ namespace RegCalc
 
 	  private SizingData ProcessValSpeQInput(ValSpeQIxvavanSizingData vsdata)
 	  {
-		  GetFieldData((object)vsdata);
+		  GetFieldData(vsdata);
 
 		  SizingData sizeData = new SizingData();
 		  sizeData.caseData = new ArrayList();
@@ -3313,7 +3308,7 @@ namespace RegCalc
 		  sizeData.defaultVaporPressFlag = vsdata.iManualVaporPressure == 0 ? true : false;
 		  sizeData.caseData.Add(sizeCase);
 
-		  GetFieldData((object)sizeData);
+		  GetFieldData(sizeData);
 		  return sizeData;
 	  }
 
@@ -3450,7 +3445,7 @@ namespace RegCalc
 		  vdata.maxDPPsi = (r["MAX_DP_PSI"].ToString() == "" ? 0 : Convert.ToDouble(r["MAX_DP_PSI"].ToString()));
 		  vdata.minTempDegF = 0;
 		  vdata.maxTempDegF = 0;
-		  if ((ValveSeries)vdata.valveSeries == ValveSeries.Model900TE)
+		  if (vdata.valveSeries == ValveSeries.Model900TE)
 		  {
 			  //need to use this tubeMatId passed in, the lowest on the rating or the pressure drop
 			  vdata.tubeMatId = tubeMatId;
@@ -3584,7 +3579,7 @@ namespace RegCalc
 
 	  private ValSpeQAutoSelWork ProcessValSpeQAutoSelInput(ValSpeQIxvavanSelectionData vsData)
 	  {
-		  GetFieldData((object)vsData);
+		  GetFieldData(vsData);
 
 		  ValSpeQAutoSelWork vsWork = new ValSpeQAutoSelWork();
 		  InitMessaging(ref vsWork.msgList);
@@ -3612,7 +3607,7 @@ namespace RegCalc
 		  vsWork.minRecDiam = vsData.dMinRecommendedDiameter;
           vsWork.minRecDiam2 = vsData.dMinRecommendedDiameter2;
 
-		  GetFieldData((object)vsWork);
+		  GetFieldData(vsWork);
 
 		  return vsWork;
 	  }
