@@ -2454,7 +2454,7 @@ namespace RegCalc
 		  double pv = input.vaporPress.ConvertTo(UOM.PSIA, input.atmPress).value;
 		  double pc = input.critPress.ConvertTo(UOM.PSIA, input.atmPress).value;
 		  double sg = input.specGrav;
-		  double xt = input.fl;
+		  double fl = input.fl;
 		  double a = input.OpeningFactor;
 		  double cv = input.cv;
 
@@ -2464,7 +2464,7 @@ namespace RegCalc
 
 		  ff = CalcFf(input.vaporPress, input.critPress, input.atmPress);
 
-		  idp = Math.Pow(xt, 2) * (p1 - ff * pv);
+		  idp = Math.Pow(fl, 2) * (p1 - ff * pv);
 
 		  dp = Math.Abs(p1 - p2);
 		  double dpp1 = dp / p1;
@@ -3276,7 +3276,7 @@ namespace RegCalc
 		  UOM temp = (UOM)VSIDToCVRID(vsdata.iTempUOM, IDType.UOM);
 		  UOM flow = (UOM)VSIDToCVRID(vsdata.iFlowUOM, IDType.UOM);
 		  UOM velocity = (UOM)VSIDToCVRID(vsdata.iVelocityUOM, IDType.UOM);
-		  UOM gPress = GetAbsolutePressureUOM(press);
+		  UOM absPress = GetAbsolutePressureUOM(press);
 
 		  sizeData.velUnits = velocity;
 		  sizeData.capacityUnits = vsdata.iCapacityUOM;
@@ -3290,7 +3290,7 @@ namespace RegCalc
 		  sizeData.fluidData.specGrav = vsdata.dSG;
 		  sizeData.fluidData.molWt = vsdata.dMW;
 		  sizeData.fluidData.specHtRatio = vsdata.dK;
-		  sizeData.fluidData.critPress.Assign(vsdata.dCritPress, gPress);
+		  sizeData.fluidData.critPress.Assign(vsdata.dCritPress, absPress);
 		  sizeData.fluidData.critTemp.Assign(vsdata.dCritTemp, temp);
 
 		  SizingCase sizeCase = new SizingCase();
@@ -3299,7 +3299,7 @@ namespace RegCalc
 		  sizeCase.inletTemp.Assign(vsdata.dInletTemp, temp);
 		  sizeCase.flowRate.Assign(vsdata.dFlowRate, flow);
 		  sizeCase.interstagePress.Assign(vsdata.dInterstagePressure, press);
-		  sizeCase.vaporPress.Assign(vsdata.dVaporPressure, gPress);
+		  sizeCase.vaporPress.Assign(vsdata.dVaporPressure, absPress);
 		  sizeCase.reliefSetPress.Assign(vsdata.dReliefSetPressure, press);
 		  sizeCase.atmPress.Assign(vsdata.dAtmPressure, atmPress);
 		  sizeCase.reliefOutletPress.Assign(0, press);
